@@ -62,7 +62,7 @@ public class TankColorSwap : MonoBehaviour
             tank.barrelObject.GetComponent<Renderer>().material = matDark;
 
             //Girders
-            if (tank.girders == Initialization.GirderParts.stubs || tank.girders == Initialization.GirderParts.sideSkirts)
+            if (tank.girders == Initialization.GirderParts.girder || tank.girders == Initialization.GirderParts.sideSkirts)
             {
                 transform.Find("Girder - L").GetComponent<Renderer>().material = matMid;
                 transform.Find("Girder - R").GetComponent<Renderer>().material = matMid;
