@@ -3,23 +3,22 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class TowerOfTurretsTests
+public class TowerOfTurretsTests : GameTest
 {
     [Fact]
     public void AITowerTakesItsTypeStatsTimesTheDifficulty()
     {
-        GameObject tower = new GameObject("Tower");
-        Initialization tank = tower.AddComponent<Initialization>();
-        AIHandler ai = tower.AddComponent<AIHandler>();
+        Run("scene \"Tower Of Turrets\"");
+        GameObject tower = Object.Instantiate(GameControl.Tower);
+        AIHandler ai = tower.GetComponent<AIHandler>();
         ai.towerType = AIHandler.TowerType.Sniper;
         ai.difficultyModifier = 1.5f;
 
-        Engine.Step();
+        Run("frames 1");
 
         Assert.Equal(300, ai.range);
-        Assert.Equal(150, tank.healthMax);
-        Assert.Equal(2.25f, tank.damageMod);
-        Object.Destroy(tower);
-        Engine.Step();
+        Assert.Equal(150, tower.GetComponent<Initialization>().healthMax);
+        Assert.Equal(2.25f, tower.GetComponent<Initialization>().damageMod);
+        Assert.DoesNotContain("Exception", Log);
     }
 }
