@@ -330,6 +330,10 @@ namespace Host
             {
                 return "null";
             }
+            if (value is TMP_Dropdown.OptionData option)
+            {
+                value = option.text;
+            }
             if (value is string s)
             {
                 return "\"" + s.Replace("\n", "\\n") + "\"";
