@@ -207,7 +207,7 @@ namespace Host
         // An object's active state, position, and each component's public fields and properties
         static void ShowObject(GameObject go)
         {
-            Console.WriteLine(Path(go) + ": active " + go.activeSelf + (go.activeInHierarchy ? "" : " (inactive parent)") + ", position " + go.transform.position);
+            Console.WriteLine(Path(go) + ": active " + go.activeSelf + (go.activeSelf && !go.activeInHierarchy ? " (inactive parent)" : "") + ", position " + go.transform.position);
             foreach (Component c in Components(go))
             {
                 Console.WriteLine("  " + c.GetType().Name + (c is Behaviour b && !b.enabled ? " (disabled)" : ""));
