@@ -123,8 +123,15 @@ namespace UnityEngine
                     ey = (float)Math.Atan2(2 * (x * z + w * y), 1 - 2 * (x * x + y * y));
                     ez = (float)Math.Atan2(2 * (x * y + w * z), 1 - 2 * (x * x + z * z));
                 }
-                return new Vector3(Mathf.Repeat(ex * Mathf.Rad2Deg, 360), Mathf.Repeat(ey * Mathf.Rad2Deg, 360), Mathf.Repeat(ez * Mathf.Rad2Deg, 360));
+                return new Vector3(MakePositive(ex * Mathf.Rad2Deg), MakePositive(ey * Mathf.Rad2Deg), MakePositive(ez * Mathf.Rad2Deg));
             }
+        }
+
+        // As Unity: negative angles into 0..360, but a hair below 0 (within 0.0001 radians) is kept, not made 360
+        static float MakePositive(float degrees)
+        {
+            const float flip = -0.0001f * Mathf.Rad2Deg;
+            return degrees < flip ? degrees + 360 : degrees > 360 + flip ? degrees - 360 : degrees;
         }
 
         public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
