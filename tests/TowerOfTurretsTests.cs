@@ -123,6 +123,12 @@ public class TowerOfTurretsTests : GameTest
         Assert.Equal((int)(pool - 50 - second) + "/" + pool, Get<TextMeshPro>("Health Dispenser(Clone)/displayParent/liquidDisplayText").text);
         Assert.Equal("50/50", Get<TextMeshPro>("Health Dispenser(Clone)/displayParent/healthDisplayText").text);
 
+        // With a refill time (the prefab's own; this mode's dispensers have none) the pool refills when not dispensing
+        dispenser.refillTime = 10;
+        Place(Tank, new Vector3(30, 1.5f, 120));
+        Run("seconds 1");
+        Assert.Equal(pool - 50 - second + pool / 10, dispenser.healthPool, 0.01);
+
         // Hurt: smoke at 25%, fire at 10%, dead colours at 0
         Hurt("Health Dispenser(Clone)", 38);
         Assert.True(dispenser.smokeEngine.isPlaying && !dispenser.fireEngine.isPlaying);
