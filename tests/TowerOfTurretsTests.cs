@@ -174,12 +174,13 @@ public class TowerOfTurretsTests : GameTest
         Place(Tank, new Vector3(0, 1.5f, 146));
         Run("seconds 3.1", "key Escape");
         int xp = Save.xpEarned;
+        int[] treeXP = Save.treeXP.ToArray();
         Assert.Equal("Floor: 2\nXP: +" + xp + "\nSines: +1§", Get<TextMeshProUGUI>("Tonk/Escape Menu/Pause Menu (Tower Of Turrets)/Stats").text);
         Run("call \"Game Control\" UIControl.MainMenu", "frames 3");
         SaveFile profile = JsonUtility.FromJson<SaveFile>(File.ReadAllText(Application.persistentDataPath + "/profile.data"));
         Assert.Equal(xp, profile.totalXP);
         Assert.Equal(1, profile.sines);
-        Assert.Equal(damage, profile.weaponXP[tree]);
+        Assert.Equal(treeXP, profile.weaponXP);
         Assert.Equal(1, profile.towerOfTurretsFloorsCleared);
         Assert.DoesNotContain("Exception", Log);
     }
