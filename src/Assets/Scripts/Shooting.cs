@@ -43,7 +43,7 @@ public class Shooting : MonoBehaviour
         {
             if (breaking)
             {
-                for (int i = 0; i < GameControl.WeaponList.GetLength(0); i++)
+                for (int i = 0; i < GameControl.WeaponList.GetLength(0) && breaking; i++)
                 {
                     if (GetComponent<Inventory>().WeaponCount[i] != 0)
                     {
