@@ -203,13 +203,13 @@ public class Shooting : MonoBehaviour
                 if (GameControl.WeaponList[volleyWeapon].name == "Custom Weapon")
                 {
                     projectilePhysical.GetComponent<WeaponBasic>().damage = Mathf.RoundToInt(GetComponent<CustomWeaponCreation>().damage * tank.damageMod);
-                    projectilePhysical.GetComponent<Rigidbody>().AddRelativeForce(projectilePhysical.transform.forward * GetComponent<CustomWeaponCreation>().speed * tank.power, ForceMode.VelocityChange);
+                    projectilePhysical.GetComponent<Rigidbody>().AddForce(projectilePhysical.transform.forward * GetComponent<CustomWeaponCreation>().speed * tank.power, ForceMode.VelocityChange);
                     projectilePhysical.GetComponent<WeaponBasic>().speed = GetComponent<CustomWeaponCreation>().speed * power;
                 }
                 else
                 {
                     projectilePhysical.GetComponent<WeaponBasic>().damage = Mathf.RoundToInt(projectilePhysical.GetComponent<WeaponBasic>().damage * tank.damageMod);
-                    projectilePhysical.GetComponent<Rigidbody>().AddRelativeForce(projectilePhysical.transform.forward * projectile.GetComponent<WeaponBasic>().speed * tank.power, ForceMode.VelocityChange);
+                    projectilePhysical.GetComponent<Rigidbody>().AddForce(projectilePhysical.transform.forward * projectile.GetComponent<WeaponBasic>().speed * tank.power, ForceMode.VelocityChange);
                     projectilePhysical.GetComponent<WeaponBasic>().speed *= power;
                 }
             }
