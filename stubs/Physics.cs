@@ -343,6 +343,11 @@ namespace UnityEngine
                     {
                         continue;
                     }
+                    // a body sunk into the terrain is pushed back out onto it, as Unity depenetrates
+                    if (other is TerrainCollider && start.y - radius < other.transform.position.y && (k & RigidbodyConstraints.FreezePositionY) == 0)
+                    {
+                        start = new Vector3(start.x, other.transform.position.y + radius, start.z);
+                    }
                     // a contact: met along the way, or resting within a hair of it
                     float t = Intersect(other, start, direction, radius, out Vector3 normal);
                     bool resting = other is TerrainCollider ? start.y - radius <= other.transform.position.y + 0.01f
