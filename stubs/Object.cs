@@ -117,6 +117,7 @@ namespace UnityEngine
             GameObject copy = new GameObject(source.name, true);
             copy.activeSelf = source.activeSelf;
             copy.tag = source.tag;
+            copy.layer = source.layer;
             map[source] = copy;
             map[source.transform] = copy.transform;
             copy.transform.localPosition = source.transform.localPosition;
@@ -237,6 +238,7 @@ namespace UnityEngine
         internal bool isAsset;
         internal bool activeSelf_ = true;
         public string tag = "Untagged";
+        public int layer;
 
         public GameObject() : this("New Game Object") { }
 

@@ -176,10 +176,19 @@ namespace UnityEngine
         static readonly HashSet<(int, int)> ignored = new HashSet<(int, int)>();
         static HashSet<(int, int)> touching = new HashSet<(int, int)>();
 
+        static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
+
         public static void IgnoreCollision(Collider collider1, Collider collider2)
         {
             ignored.Add((collider1.GetInstanceID(), collider2.GetInstanceID()));
             ignored.Add((collider2.GetInstanceID(), collider1.GetInstanceID()));
+        }
+
+        // The project's layer collision matrix (the host sets it, as the project's physics settings do)
+        public static void IgnoreLayerCollision(int layer1, int layer2)
+        {
+            ignoredLayers.Add((layer1, layer2));
+            ignoredLayers.Add((layer2, layer1));
         }
 
         static IEnumerable<Collider> Colliders()
@@ -339,7 +348,8 @@ namespace UnityEngine
                 float travel = length;
                 foreach (Collider other in colliders)
                 {
-                    if (other == shape || other.transform.root == rb.transform.root || ignored.Contains((shape.GetInstanceID(), other.GetInstanceID())))
+                    if (other == shape || other.transform.root == rb.transform.root || ignored.Contains((shape.GetInstanceID(), other.GetInstanceID()))
+                        || ignoredLayers.Contains((shape.gameObject.layer, other.gameObject.layer)))
                     {
                         continue;
                     }
