@@ -335,6 +335,11 @@ namespace UnityEngine
                     float degrees = rb.angularVelocity.magnitude * dt * Mathf.Rad2Deg;
                     rb.transform.rotation = AxisAngle(rb.angularVelocity, degrees) * rb.transform.rotation;
                 }
+                if (grounded && rb.velocity.y < 0)
+                {
+                    // on the ground a body slides along it, so that it meets in full what stands in its way there
+                    rb.velocity = new Vector3(rb.velocity.x, 0, rb.velocity.z);
+                }
                 Vector3 start = rb.transform.position;
                 Vector3 motion = rb.velocity * dt;
                 if (shape == null)
@@ -348,7 +353,8 @@ namespace UnityEngine
                 float travel = length;
                 foreach (Collider other in colliders)
                 {
-                    if (other == shape || other.transform.root == rb.transform.root || ignored.Contains((shape.GetInstanceID(), other.GetInstanceID()))
+                    // a WheelCollider is no solid shape for other bodies: it only holds its own body up
+                    if (other == shape || other is WheelCollider || other.transform.root == rb.transform.root || ignored.Contains((shape.GetInstanceID(), other.GetInstanceID()))
                         || ignoredLayers.Contains((shape.gameObject.layer, other.gameObject.layer)))
                     {
                         continue;
@@ -400,7 +406,9 @@ namespace UnityEngine
                 }
             }
             touching = now;
-            foreach (var (target, collision, enter) in messages)
+            // Unity sets no order between a body's contacts: the ground's come last, so that a tank's once-a-step
+            // OnCollisionStay (Movement's canCollide) sees what it hit rather than the ground it always rests on
+            foreach (var (target, collision, enter) in messages.OrderBy(m => m.Item2.transform.GetComponent<TerrainCollider>() != null))
             {
                 foreach (Component c in target.components.ToArray())
                 {
