@@ -467,7 +467,8 @@ public class WeaponBasic : MonoBehaviour
             {
                 if (hitWithoutYHit.transform.root.name == "Tonk" || hitWithoutYHit.transform.root.name == "Target" || hitWithoutYHit.transform.root.name == "Tower" || hitWithoutYHit.transform.root.name == "Health Dispenser")
                 {
-                    if (hitWithoutYHit.transform.root.GetComponent<Initialization>().isFriendly == false && parentInit.isFriendly == true)
+                    bool hitFriendly = hitWithoutYHit.transform.root.GetComponent<Initialization>() ? hitWithoutYHit.transform.root.GetComponent<Initialization>().isFriendly : hitWithoutYHit.transform.root.GetComponent<DispenserHandler>().friendly;
+                    if (hitFriendly == false && parentInit.isFriendly == true)
                     {
                         if (hitWithoutYSpeed > 0 && GetComponent<Rigidbody>() != null)
                         {
@@ -480,7 +481,7 @@ public class WeaponBasic : MonoBehaviour
                         }
                         canHitWithoutY = false;
                     }
-                    else if (hitWithoutYHit.transform.root.GetComponent<Initialization>().isFriendly == true && parentInit.isFriendly == false)
+                    else if (hitFriendly == true && parentInit.isFriendly == false)
                     {
                         if (hitWithoutYSpeed > 0 && GetComponent<Rigidbody>() != null)
                         {
