@@ -267,7 +267,7 @@ public class GameControl : MonoBehaviour
 
         if(propTank.armorBlock > 0 && propTank.armor > 0)
         {
-            damageTakenTotal = Mathf.RoundToInt(damageDealt * propTank.armorBlock);
+            damageTakenTotal = Mathf.RoundToInt(damageDealt * (1f - propTank.armorBlock));
             propTank.armor -= Mathf.RoundToInt(damageDealt);
             if(propTank.armor < 0)
             {
