@@ -176,10 +176,19 @@ namespace UnityEngine
         static readonly HashSet<(int, int)> ignored = new HashSet<(int, int)>();
         static HashSet<(int, int)> touching = new HashSet<(int, int)>();
 
+        static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
+
         public static void IgnoreCollision(Collider collider1, Collider collider2)
         {
             ignored.Add((collider1.GetInstanceID(), collider2.GetInstanceID()));
             ignored.Add((collider2.GetInstanceID(), collider1.GetInstanceID()));
+        }
+
+        // The project's layer collision matrix (the host sets it, as the project's physics settings do)
+        public static void IgnoreLayerCollision(int layer1, int layer2)
+        {
+            ignoredLayers.Add((layer1, layer2));
+            ignoredLayers.Add((layer2, layer1));
         }
 
         static IEnumerable<Collider> Colliders()
@@ -326,6 +335,11 @@ namespace UnityEngine
                     float degrees = rb.angularVelocity.magnitude * dt * Mathf.Rad2Deg;
                     rb.transform.rotation = AxisAngle(rb.angularVelocity, degrees) * rb.transform.rotation;
                 }
+                if (grounded && rb.velocity.y < 0)
+                {
+                    // on the ground a body slides along it, so that it meets in full what stands in its way there
+                    rb.velocity = new Vector3(rb.velocity.x, 0, rb.velocity.z);
+                }
                 Vector3 start = rb.transform.position;
                 Vector3 motion = rb.velocity * dt;
                 if (shape == null)
@@ -339,9 +353,16 @@ namespace UnityEngine
                 float travel = length;
                 foreach (Collider other in colliders)
                 {
-                    if (other == shape || other.transform.root == rb.transform.root || ignored.Contains((shape.GetInstanceID(), other.GetInstanceID())))
+                    // a WheelCollider is no solid shape for other bodies: it only holds its own body up
+                    if (other == shape || other is WheelCollider || other.transform.root == rb.transform.root || ignored.Contains((shape.GetInstanceID(), other.GetInstanceID()))
+                        || ignoredLayers.Contains((shape.gameObject.layer, other.gameObject.layer)))
                     {
                         continue;
+                    }
+                    // a body sunk into the terrain is pushed back out onto it, as Unity depenetrates
+                    if (other is TerrainCollider && start.y - radius < other.transform.position.y && (k & RigidbodyConstraints.FreezePositionY) == 0)
+                    {
+                        start = new Vector3(start.x, other.transform.position.y + radius, start.z);
                     }
                     // a contact: met along the way, or resting within a hair of it
                     float t = Intersect(other, start, direction, radius, out Vector3 normal);
@@ -385,7 +406,9 @@ namespace UnityEngine
                 }
             }
             touching = now;
-            foreach (var (target, collision, enter) in messages)
+            // Unity sets no order between a body's contacts: the ground's come last, so that a tank's once-a-step
+            // OnCollisionStay (Movement's canCollide) sees what it hit rather than the ground it always rests on
+            foreach (var (target, collision, enter) in messages.OrderBy(m => m.Item2.transform.GetComponent<TerrainCollider>() != null))
             {
                 foreach (Component c in target.components.ToArray())
                 {

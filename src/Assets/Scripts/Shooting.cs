@@ -43,7 +43,7 @@ public class Shooting : MonoBehaviour
         {
             if (breaking)
             {
-                for (int i = 0; i < GameControl.WeaponList.GetLength(0); i++)
+                for (int i = 0; i < GameControl.WeaponList.GetLength(0) && breaking; i++)
                 {
                     if (GetComponent<Inventory>().WeaponCount[i] != 0)
                     {
@@ -203,13 +203,13 @@ public class Shooting : MonoBehaviour
                 if (GameControl.WeaponList[volleyWeapon].name == "Custom Weapon")
                 {
                     projectilePhysical.GetComponent<WeaponBasic>().damage = Mathf.RoundToInt(GetComponent<CustomWeaponCreation>().damage * tank.damageMod);
-                    projectilePhysical.GetComponent<Rigidbody>().AddRelativeForce(projectilePhysical.transform.forward * GetComponent<CustomWeaponCreation>().speed * tank.power, ForceMode.VelocityChange);
+                    projectilePhysical.GetComponent<Rigidbody>().AddForce(projectilePhysical.transform.forward * GetComponent<CustomWeaponCreation>().speed * tank.power, ForceMode.VelocityChange);
                     projectilePhysical.GetComponent<WeaponBasic>().speed = GetComponent<CustomWeaponCreation>().speed * power;
                 }
                 else
                 {
                     projectilePhysical.GetComponent<WeaponBasic>().damage = Mathf.RoundToInt(projectilePhysical.GetComponent<WeaponBasic>().damage * tank.damageMod);
-                    projectilePhysical.GetComponent<Rigidbody>().AddRelativeForce(projectilePhysical.transform.forward * projectile.GetComponent<WeaponBasic>().speed * tank.power, ForceMode.VelocityChange);
+                    projectilePhysical.GetComponent<Rigidbody>().AddForce(projectilePhysical.transform.forward * projectile.GetComponent<WeaponBasic>().speed * tank.power, ForceMode.VelocityChange);
                     projectilePhysical.GetComponent<WeaponBasic>().speed *= power;
                 }
             }
