@@ -86,7 +86,7 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
 
-        public Rigidbody attachedRigidbody
+        internal Rigidbody attachedRigidbody
         {
             get
             {
@@ -118,7 +118,7 @@ namespace UnityEngine
 
     public class WheelCollider : Collider
     {
-        public float radius = 0.5f;
+        internal float radius = 0.5f;
         public float motorTorque;
         public float brakeTorque;
         public float steerAngle;
