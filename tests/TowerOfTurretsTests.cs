@@ -106,7 +106,7 @@ public class TowerOfTurretsTests : GameTest
     public void DispenserHealsTheTankFromItsPoolShowsItAndDiesInDeadColours()
     {
         Run("scene \"Tower Of Turrets\"");
-        DispenserHandler dispenser = Get<DispenserHandler>("Health Dispenser(Clone)");
+        DispenserHandler dispenser = Get<DispenserHandler>("Health Dispenser");
         Assert.Equal(new[] { GameControl.blueDark, GameControl.blueLight }, dispenser.GetComponent<Renderer>().materials.Take(2));
         float pool = dispenser.healthPool;
         Hurt("Tonk", 200);
@@ -120,8 +120,8 @@ public class TowerOfTurretsTests : GameTest
         int second = (int)Mathf.Min(50, pool - 50);
         Assert.Equal(350 + second, Tank.healthCurrent);
         Assert.Equal(pool - 50 - second, dispenser.healthPool);
-        Assert.Equal((int)(pool - 50 - second) + "/" + pool, Get<TextMeshPro>("Health Dispenser(Clone)/displayParent/liquidDisplayText").text);
-        Assert.Equal("50/50", Get<TextMeshPro>("Health Dispenser(Clone)/displayParent/healthDisplayText").text);
+        Assert.Equal((int)(pool - 50 - second) + "/" + pool, Get<TextMeshPro>("Health Dispenser/displayParent/liquidDisplayText").text);
+        Assert.Equal("50/50", Get<TextMeshPro>("Health Dispenser/displayParent/healthDisplayText").text);
 
         // With a refill time (the prefab's own; this mode's dispensers have none) the pool refills when not dispensing
         dispenser.refillTime = 10;
@@ -130,11 +130,18 @@ public class TowerOfTurretsTests : GameTest
         Assert.Equal(pool - 50 - second + pool / 10, dispenser.healthPool, 0.01);
 
         // Hurt: smoke at 25%, fire at 10%, dead colours at 0
-        Hurt("Health Dispenser(Clone)", 38);
+        Hurt("Health Dispenser", 38);
         Assert.True(dispenser.smokeEngine.isPlaying && !dispenser.fireEngine.isPlaying);
-        Hurt("Health Dispenser(Clone)", 8);
+        Hurt("Health Dispenser", 8);
         Assert.True(dispenser.fireEngine.isPlaying);
-        Hurt("Health Dispenser(Clone)", 8);
+
+        // A tower's shell bursting at it, between the tower and the tank, finishes it
+        GameObject tower = Tot.towers[0];
+        tower.GetComponent<AIHandler>().towerType = AIHandler.TowerType.Sniper;
+        tower.transform.position = new Vector3(-10, 1, 95);
+        Place(Tank, new Vector3(-10, 1.5f, 140));
+        Run("seconds 12");
+        Assert.Equal("Health Dispenser", dispenser.name);
         Assert.True(dispenser.isDead);
         Assert.All(dispenser.GetComponent<Renderer>().materials, m => Assert.Same(GameControl.gc.deadC, m));
         Assert.DoesNotContain("Exception", Log);
@@ -241,7 +248,7 @@ public class TowerOfTurretsTests : GameTest
     public void HealIsTenthOfMaxHealthCappedByMissingHealthAndPool()
     {
         Run("scene \"Tower Of Turrets\"");
-        DispenserHandler dispenser = Get<DispenserHandler>("Health Dispenser(Clone)");
+        DispenserHandler dispenser = Get<DispenserHandler>("Health Dispenser");
         Place(Tank, new Vector3(-3, 1.5f, 120));
         foreach ((int health, int pool, int healed) in new[] { (300, 100, 50), (480, 100, 20), (300, 30, 30), (500, 100, 0) })
         {

@@ -159,6 +159,7 @@ public class TowerOfTurretsControl : MonoBehaviour
     public void SpawnHealthDispenser()
     {
         GameObject newDispenser = Instantiate(GameControl.HealthDispenser, new Vector3(-10, 0.8f, 120), Quaternion.Euler(0, 90, 0));
+        newDispenser.name = "Health Dispenser";
         DispenserHandler dh = newDispenser.GetComponent<DispenserHandler>();
         dh.healthPool = Random.Range(50, 150);
         dh.maxHealthPool = dh.healthPool;
