@@ -76,6 +76,12 @@ namespace Host
                 label.GetComponent<TextMeshProUGUI>().text = text;
                 Set(button.GetComponent(type), "text", label);
             }
+            // Their On Value Changed, as the scene wires them
+            ui.volumeSlider.onValueChanged.AddListener(v => ui.SetVolume());
+            ui.sensitivitySlider.onValueChanged.AddListener(v => ui.SetSensitivity(ui.sensitivitySlider));
+            ui.sensitivityScopedSlider.onValueChanged.AddListener(v => ui.SetSensitivityScoped(ui.sensitivityScopedSlider));
+            ui.graphicsDropdown.onValueChanged.AddListener(v => ui.SetQuality());
+            ui.resolutionDropdown.onValueChanged.AddListener(v => ui.SetResolution());
 
             // Key bindings: a button per control, named as UserControls knows them, each with its "Button Name"
             GameObject controls = Child(canvas, "Controls", typeof(UserControls));
@@ -103,6 +109,10 @@ namespace Host
             foreach (string dropdown in new[] { "turretDD:Closed,Open,None", "barrelDD:Rifled,Smooth,Suppressed", "armorDD:Medium,Light,Heavy", "tracksDD:Rubber,Metal,Wheels", "girdersDD:Girder,Side Skirts,None" })
             {
                 AddDropdown(loadout.transform, handler, dropdown.Split(':')[0], dropdown.Split(':')[1]);
+            }
+            foreach (TMP_Dropdown dropdown in new[] { handler.turretDD, handler.barrelDD, handler.armorDD, handler.tracksDD, handler.girdersDD })
+            {
+                dropdown.onValueChanged.AddListener(v => handler.UpdatePrices(false));
             }
             Fill(loadout.transform, handler, "leftText centerText rightText", typeof(TextMeshProUGUI));
             GameObject purchase = Child(loadout.transform, "Purchase", typeof(Button));

@@ -1,7 +1,29 @@
-// A stand-in for Unity (UnityEngine.UI, TMPro, UnityEngine.EventSystems): the widgets the scripts
-// read and write, keeping their values as Unity's do (a slider's value within its range, a
-// dropdown's value within its options).
+// A stand-in for Unity (UnityEngine.UI, TMPro, UnityEngine.EventSystems, UnityEngine.Events): the
+// widgets the scripts read and write, keeping their values as Unity's do (a slider's value within its
+// range, a dropdown's value within its options) and raising onValueChanged when the value changes.
 using System.Collections.Generic;
+using UnityEngine.Events;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    // The listeners the scene wires to a widget, run in the order they were added
+    public class UnityEvent<T0>
+    {
+        readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
+
+        public void AddListener(UnityAction<T0> call) { calls.Add(call); }
+
+        internal void Invoke(T0 arg0)
+        {
+            foreach (UnityAction<T0> call in calls)
+            {
+                call(arg0);
+            }
+        }
+    }
+}
 
 namespace UnityEngine.UI
 {
@@ -11,7 +33,21 @@ namespace UnityEngine.UI
         float min;
         float max = 1;
 
-        public float value { get { return current; } set { current = Mathf.Clamp(value, min, max); } }
+        public UnityEvent<float> onValueChanged { get; } = new UnityEvent<float>();
+
+        public float value
+        {
+            get { return current; }
+            set
+            {
+                float clamped = Mathf.Clamp(value, min, max);
+                if (clamped != current)
+                {
+                    current = clamped;
+                    onValueChanged.Invoke(current);
+                }
+            }
+        }
         public float minValue { get { return min; } set { min = value; this.value = current; } }
         public float maxValue { get { return max; } set { max = value; this.value = current; } }
     }
@@ -66,8 +102,21 @@ namespace TMPro
         int selected;
 
         public List<OptionData> options = new List<OptionData>();
+        public UnityEvent<int> onValueChanged { get; } = new UnityEvent<int>();
 
-        public int value { get { return selected; } set { selected = Mathf.RoundToInt(Mathf.Clamp(value, 0, options.Count - 1)); } }
+        public int value
+        {
+            get { return selected; }
+            set
+            {
+                int index = Mathf.RoundToInt(Mathf.Clamp(value, 0, options.Count - 1));
+                if (index != selected)
+                {
+                    selected = index;
+                    onValueChanged.Invoke(selected);
+                }
+            }
+        }
 
         public void ClearOptions()
         {

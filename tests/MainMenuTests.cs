@@ -27,8 +27,7 @@ public class MainMenuTests : GameTest
         Assert.Equal("Space", PlayerPrefs.GetString("handBrakeKey"));
         Assert.Equal(3, PlayerPrefs.GetInt("QualityLevel"));
 
-        Run("set Canvas/Settings/volumeSlider Slider.value -30", "call \"Game Control\" UIControl.SetVolume",
-            "call \"Game Control\" UIControl.HoldAndRelease", "scene \"Main Menu\"");
+        Run("set Canvas/Settings/volumeSlider Slider.value -30", "call \"Game Control\" UIControl.HoldAndRelease", "scene \"Main Menu\"");
         Assert.Equal(builds + 3, Host.Scenes.Builds);
         Assert.Contains("Didn't reset playerPrefs - already launched before", Log);
         Assert.Equal(-30, PlayerPrefs.GetFloat("volume"));
@@ -95,28 +94,31 @@ public class MainMenuTests : GameTest
         Assert.Equal(new[] { "1280 x 720", "1600 x 900", "1920 x 1080" }, resolution.options.Select(o => o.text));
         Assert.Equal(2, resolution.value);
 
-        Run("set Canvas/Settings/volumeSlider Slider.value -40", "call \"Game Control\" UIControl.SetVolume",
-            "set Canvas/Settings/graphicsDropdown TMP_Dropdown.value 5", "call \"Game Control\" UIControl.SetQuality",
-            "set Canvas/Settings/resolutionDropdown TMP_Dropdown.value 0", "call \"Game Control\" UIControl.SetResolution",
-            "set Canvas/Settings/sensitivityScopedSlider Slider.value 4", "call \"Game Control\" UIControl.SetSensitivityScoped @sensitivityScopedSlider",
-            "set Canvas/Settings/sensitivitySlider Slider.value 2.456", "call \"Game Control\" UIControl.SetSensitivity @sensitivitySlider", "frames 1");
-        Assert.Equal("50%", Text("volumeNumber"));
+        // A widget's change runs what the scene wires to it
+        Run("set Canvas/Settings/volumeSlider Slider.value -20", "set Canvas/Settings/graphicsDropdown TMP_Dropdown.value 5",
+            "set Canvas/Settings/resolutionDropdown TMP_Dropdown.value 0", "set Canvas/Settings/sensitivityScopedSlider Slider.value 3.333");
+        Assert.Equal("3.33 / 5", Text("sensitivityScopedNumber"));
+        Run("set Canvas/Settings/sensitivitySlider Slider.value 2.5", "frames 1");
+        Assert.Equal("75%", Text("volumeNumber"));
         Assert.Equal(1280, Screen.currentResolution.width);
         Assert.Equal(0, PlayerPrefs.GetInt("ResolutionLevel"));
-        Assert.Equal(2.46f, PlayerPrefs.GetFloat("sensitivity"));
-        Assert.Equal(4, PlayerPrefs.GetFloat("sensitivityScoped"));
-        Assert.Equal("2.46", Text("sensitivityNumber"));
-        Assert.Equal("4 / 2.46", Text("sensitivityScopedNumber"));
+        Assert.Equal(5, PlayerPrefs.GetInt("QualityLevel"));
+        Assert.Equal(2.5f, PlayerPrefs.GetFloat("sensitivity"));
+        Assert.Equal(2.5f, PlayerPrefs.GetFloat("sensitivityScoped"));
+        Assert.Equal("2.5", Text("sensitivityNumber"));
+        Assert.Equal("2.5 / 2.5", Text("sensitivityScopedNumber"));
         Slider scoped = Get<Slider>("Canvas/Settings/sensitivityScopedSlider");
-        Assert.Equal(2.46f, scoped.maxValue);
-        Assert.Equal(2.46f, scoped.value);
+        Assert.Equal(2.5f, scoped.maxValue);
+        Assert.Equal(2.5f, scoped.value);
 
         Run("scene \"Main Menu\"");
-        Assert.Equal(-40, Get<Slider>("Canvas/Settings/volumeSlider").value);
+        Assert.Equal(-20, Get<Slider>("Canvas/Settings/volumeSlider").value);
+        Assert.Equal("75%", Text("volumeNumber"));
         Assert.Equal(5, Get<TMP_Dropdown>("Canvas/Settings/graphicsDropdown").value);
         Assert.Equal(0, Get<TMP_Dropdown>("Canvas/Settings/resolutionDropdown").value);
-        Assert.Equal(2.46f, Get<Slider>("Canvas/Settings/sensitivitySlider").value);
-        Assert.Equal(4, Get<Slider>("Canvas/Settings/sensitivityScopedSlider").value);
+        Assert.Equal(2.5f, Get<Slider>("Canvas/Settings/sensitivitySlider").value);
+        Assert.Equal(2.5f, Get<Slider>("Canvas/Settings/sensitivityScopedSlider").value);
+        Assert.Equal("2.5 / 2.5", Text("sensitivityScopedNumber"));
         Assert.DoesNotContain("Exception", Log);
     }
 
@@ -178,8 +180,7 @@ public class MainMenuTests : GameTest
         Run("scene \"Main Menu\"");
         Assert.Equal("Open (50§)", Get<TMP_Dropdown>("turretDD").options[1].text);
         Run("set \"Game Control\" SaveInfo.sines 200",
-            "set turretDD TMP_Dropdown.value 1", "call Canvas/Loadout LoadoutHandler.UpdatePrices false",
-            "set barrelDD TMP_Dropdown.value 1", "call Canvas/Loadout LoadoutHandler.UpdatePrices false");
+            "set turretDD TMP_Dropdown.value 1", "set barrelDD TMP_Dropdown.value 1");
         Assert.Equal("Purchase: 105§", Text("purchaseText"));
         Assert.True(Get<Button>("Loadout/Purchase").interactable);
         Assert.Equal("Health: -10%\nAccuracy: 0°", Text("leftText"));
@@ -194,8 +195,7 @@ public class MainMenuTests : GameTest
         Assert.False(Find("Loadout/Purchase").activeSelf);
 
         // Too few sines: the button is off and a purchase pays nothing
-        Run("set armorDD TMP_Dropdown.value 2", "call Canvas/Loadout LoadoutHandler.UpdatePrices false",
-            "set tracksDD TMP_Dropdown.value 2", "call Canvas/Loadout LoadoutHandler.UpdatePrices false");
+        Run("set armorDD TMP_Dropdown.value 2", "set tracksDD TMP_Dropdown.value 2");
         Assert.Equal("Purchase: 145§", Text("purchaseText"));
         Assert.False(Get<Button>("Loadout/Purchase").interactable);
         Assert.Equal("Speed: -3\nReload: 0", Text("rightText"));
@@ -204,7 +204,7 @@ public class MainMenuTests : GameTest
         Assert.Equal(95, Save.sines);
 
         // Back to free parts: saved at once
-        Run("set armorDD TMP_Dropdown.value 0", "set tracksDD TMP_Dropdown.value 0", "call Canvas/Loadout LoadoutHandler.UpdatePrices false");
+        Run("set armorDD TMP_Dropdown.value 0", "set tracksDD TMP_Dropdown.value 0");
         Assert.False(Find("Loadout/Purchase").activeSelf);
         Assert.Equal(new[] { false, true, false, false, true, false, true, false, false, true, false, false, true, false, false }, Profile().loadout);
         Assert.DoesNotContain("Exception", Log);
