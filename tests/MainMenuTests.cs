@@ -206,7 +206,15 @@ public class MainMenuTests : GameTest
         // Back to free parts: saved at once
         Run("set armorDD TMP_Dropdown.value 0", "set tracksDD TMP_Dropdown.value 0");
         Assert.False(Find("Loadout/Purchase").activeSelf);
-        Assert.Equal(new[] { false, true, false, false, true, false, true, false, false, true, false, false, true, false, false }, Profile().loadout);
+        bool[] paid = { false, true, false, false, true, false, true, false, false, true, false, false, true, false, false };
+        Assert.Equal(paid, Profile().loadout);
+
+        // An unpaid part isn't saved by another save (a research), nor taken to the Firing Range
+        Run("set armorDD TMP_Dropdown.value 2", "set \"Game Control\" SaveInfo.treeXP 150,0,0,0,0,0", "click \"[#-2-2]/Button:1\" left", "mouse 0 70");
+        Assert.True(Profile().weaponResearch[GameControl.FindWeaponNumber("[1-2-2]")]);
+        Assert.Equal(paid, Profile().loadout);
+        Run("scene \"Firing Range\"");
+        Assert.Equal(450, Get<Initialization>("Tonk").healthMax);
         Assert.DoesNotContain("Exception", Log);
     }
 

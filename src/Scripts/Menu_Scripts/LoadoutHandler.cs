@@ -52,6 +52,7 @@ public class LoadoutHandler : MonoBehaviour
         currentPrice = 0;
         if (!initialStart && !loading)
         {
+            loadout = new List<bool>(loadout);
             #region TurretCheck
             if (turretDD.value == 0)
             {
