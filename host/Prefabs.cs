@@ -80,14 +80,14 @@ namespace Host
             }
         }
 
-        // The weapon tree: "Tree Name", "Tree XP" and the slots "[#-1-2]", "[#-2-2]" (the tree's number replaces #)
+        // The weapon tree: "Tree Name", "Tree XP" and the slots "[#-1-2]", "[#-2-2]", "[#-3-2]" (the tree's number replaces #)
         static GameObject BuildTree()
         {
             GameObject tree = Child(null, "Weapon Tree", typeof(WeaponTree));
             WeaponTree weaponTree = tree.GetComponent<WeaponTree>();
             Set(weaponTree, "treeName", Child(tree.transform, "Tree Name", typeof(TextMeshProUGUI)));
             Set(weaponTree, "treeXP", Child(tree.transform, "Tree XP", typeof(TextMeshProUGUI)));
-            foreach (string name in new[] { "[#-1-2]", "[#-2-2]" })
+            foreach (string name in new[] { "[#-1-2]", "[#-2-2]", "[#-3-2]" })
             {
                 GameObject slot = Child(tree.transform, name);
                 Child(slot.transform, "xp", typeof(TextMeshProUGUI));

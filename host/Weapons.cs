@@ -90,6 +90,12 @@ namespace Host
                 w.hitWithoutYSpeed = 60;
                 w.ignoresGround = true;
             });
+            Make("Weapons", "Wrecker [1-3-2]", "Wrecker", "A heavy shell with a wide blast.", 80, 20, 8, 60, 400, 10, w => { });
+            Make("Weapons", "Whistler [2-3-2]", "Whistler", "A fast shell that flies flat and far.", 60, 10, 4, 150, 450, 10, w => { });
+            Make("Weapons", "Wasp [3-3-2]", "Wasp", "A quick light shell.", 40, 20, 3, 120, 500, 5, w => { });
+            Make("Weapons", "Wick [4-3-2]", "Wick", "A slow shell with a big blast.", 90, 10, 9, 40, 550, 15, w => { });
+            Make("Weapons", "Wither [5-3-2]", "Wither", "A shell that hits hard for its size.", 70, 30, 3, 80, 450, 5, w => { });
+            Make("Weapons", "Zenith [6-3-2]", "Zenith", "The heaviest shell of all.", 120, 20, 6, 70, 600, 20, w => { });
             Make("Weapons", "Custom Weapon", "Custom Weapon", "Made in the Firing Range's pause menu.", 10, 0, 1, 100, 0, 0, w => { });
             Make("AIWeapons", "Tower Shell", "Tower Shell", "A tower's shell.", 25, 10, 3, 70, 0, 0, w => { });
             return built;

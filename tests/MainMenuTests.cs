@@ -81,7 +81,7 @@ public class MainMenuTests : GameTest
             "set \"Game Control\" SaveInfo.totalXP 700", "set \"Game Control\" SaveInfo.towerOfTurretsHighscore 4",
             "set \"Game Control\" SaveInfo.towerOfTurretsFloorsCleared 9", "frames 1");
         Assert.Equal("17§", Text("Canvas/Sines"));
-        Assert.Equal("Level 1 (700)\nXP: 195 / 1020\nAscension: 0\n\nWeapons: 6 / 13\nTOT Highest: 4\nTOT Cleared: 9\n\ncoolness factor: 0",
+        Assert.Equal("Level 1 (700)\nXP: 195 / 1020\nAscension: 0\n\nWeapons: 6 / 19\nTOT Highest: 4\nTOT Cleared: 9\n\ncoolness factor: 0",
             Text("Canvas/Stats"));
         Assert.DoesNotContain("Exception", Log);
     }
@@ -241,6 +241,16 @@ public class MainMenuTests : GameTest
         Assert.Equal(new[] { 50, 50, 0, 400, 0, 0 }, Save.treeXP);
         Assert.Equal(7, Save.sines);
         Assert.Equal(8, Save.weaponResearch.Count(r => r));
+
+        // A tier 3 weapon only once its tier 2 is researched
+        Run("set \"Game Control\" SaveInfo.treeXP 50,50,0,400,1000,0", "click \"[#-3-2]/Button:5\" left", "mouse 0 70");
+        Assert.False(Save.weaponResearch[GameControl.FindWeaponNumber("[5-3-2]")]);
+        Assert.Equal(1000, Save.treeXP[4]);
+        Run("click \"[#-2-2]/Button:5\" left", "mouse 0 70", "click \"[#-3-2]/Button:5\" left", "mouse 0 70");
+        Assert.True(Save.weaponResearch[GameControl.FindWeaponNumber("[5-3-2]")]);
+        Assert.Equal(new[] { 50, 50, 0, 400, 350, 0 }, Profile().weaponXP);
+        Assert.Equal(2, Profile().sines);
+        Assert.Equal("|\nV", Text("[#-3-2]/xp:5"));
 
         // Arrows move 6 * 36 / 60 a frame, the wheel four times that, within -480..0
         Transform trees = Find("Trees").transform;

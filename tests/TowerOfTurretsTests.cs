@@ -146,7 +146,7 @@ public class TowerOfTurretsTests : GameTest
         Run("scene \"Tower Of Turrets\"");
         Inventory inventory = Get<Inventory>("Tonk");
         Assert.Equal(15, inventory.WeaponCount.Sum());
-        Assert.All(Enumerable.Range(0, 13).Where(i => inventory.WeaponCount[i] > 0), i => Assert.True(Save.weaponResearch[i]));
+        Assert.All(Enumerable.Range(0, 19).Where(i => inventory.WeaponCount[i] > 0), i => Assert.True(Save.weaponResearch[i]));
 
         // The first shot, at the tower 36 m ahead, gives its damage to its weapon's tree
         Place(Tank, Tot.towers[0].transform.position + new Vector3(0, 0.5f, -36));
@@ -168,7 +168,7 @@ public class TowerOfTurretsTests : GameTest
         Run("frames 2");
         Assert.Equal(10, Tank.shotsUntilResupply);
         Assert.Equal(15, inventory.WeaponCount.Sum());
-        Assert.All(Enumerable.Range(0, 13).Where(i => inventory.WeaponCount[i] > 0), i => Assert.True(Save.weaponResearch[i]));
+        Assert.All(Enumerable.Range(0, 19).Where(i => inventory.WeaponCount[i] > 0), i => Assert.True(Save.weaponResearch[i]));
 
         // A floor cleared; the pause menu shows floor, XP and sines; the main menu banks them in the profile
         Place(Tank, new Vector3(0, 1.5f, 146));
