@@ -205,10 +205,16 @@ namespace UnityEngine
             new Resolution { width = 1920, height = 1080 }
         };
 
-        public static Resolution currentResolution { get; private set; } = new Resolution { width = 1920, height = 1080 };
+        // The player keeps the size last set in its preferences for the next launch; before that, the display's 1920 x 1080
+        public static Resolution currentResolution
+        {
+            get { return new Resolution { width = PlayerPrefs.GetInt("Screenmanager Resolution Width", 1920), height = PlayerPrefs.GetInt("Screenmanager Resolution Height", 1080) }; }
+        }
+
         public static void SetResolution(int width, int height, FullScreenMode mode)
         {
-            currentResolution = new Resolution { width = width, height = height };
+            PlayerPrefs.SetInt("Screenmanager Resolution Width", width);
+            PlayerPrefs.SetInt("Screenmanager Resolution Height", height);
         }
     }
 
