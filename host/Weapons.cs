@@ -23,6 +23,7 @@ namespace Host
                 w.onHitBounce = true;
                 w.bounceNumber = 2;
                 w.bounceDamageBoost = 10;
+                w.GetComponent<MeshCollider>().material.bounciness = 0.8f;
             });
             Make("Weapons", "Cluster [1-2-2]", "Cluster", "Bursts into six shards.", 40, 10, 4, 70, 150, 0, w =>
             {

@@ -1,7 +1,7 @@
 // A stand-in for Unity (UnityEngine): plain physics. The terrain is a flat plane at its object's
 // height; every other enabled collider is a sphere around its object. Rigidbodies take gravity,
-// forces by ForceMode, rest on what they meet and send OnCollisionEnter / OnCollisionStay;
-// WheelColliders drive their Rigidbody.
+// forces by ForceMode, rest on what they meet (or bounce, by their collider's bounciness) and send
+// OnCollisionEnter / OnCollisionStay; WheelColliders drive their Rigidbody.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -82,9 +82,15 @@ namespace UnityEngine
         }
     }
 
+    public class PhysicMaterial : Object
+    {
+        public float bounciness;
+    }
+
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
+        public PhysicMaterial material = new PhysicMaterial();
 
         internal Rigidbody attachedRigidbody
         {
@@ -380,7 +386,7 @@ namespace UnityEngine
                             float into = Vector3.Dot(rb.velocity, n);
                             if (into < 0)
                             {
-                                rb.velocity -= n * into;
+                                rb.velocity -= n * into * (1 + shape.material.bounciness);
                             }
                         }
                         var pair = (shape.GetInstanceID(), other.GetInstanceID());
