@@ -15,7 +15,7 @@ namespace Host
         public static List<GameObject> Load()
         {
             // Shells fired or split together don't hit each other, as the project's layer collision matrix has it
-            Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Projectile"), LayerMask.NameToLayer("Projectile"));
+            Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Ignore Raycast"), LayerMask.NameToLayer("Ignore Raycast"));
             var shards = new List<GameObject> { Make(null, "Shrapnel", "Shrapnel", "A shard of a bigger shell.", 10, 5, 2, 20, 0, 0, w => w.spread = 30) };
             // Within a tree the tier 1 name sorts first (WeaponTree orders by name); by weaponName "Acid" comes before "Custom Weapon"
             Make("Weapons", "Bouncer [1-1-2]", "Bouncer", "Bounces twice before it bursts, harder each time.", 30, 10, 3, 80, 0, 0, w =>
@@ -100,7 +100,7 @@ namespace Host
             float speed, int xpRequired, int sinesRequired, Action<WeaponBasic> special)
         {
             GameObject projectile = Child(null, name, typeof(MeshRenderer), typeof(MeshCollider), typeof(Rigidbody), typeof(WeaponBasic));
-            projectile.layer = LayerMask.NameToLayer("Projectile"); // a layer that doesn't collide with itself (Load)
+            projectile.layer = LayerMask.NameToLayer("Ignore Raycast"); // not hit by the aim's rays, nor by each other (Load)
             projectile.transform.localScale = new Vector3(0.3f, 0.3f, 0.3f);
             WeaponBasic weapon = projectile.GetComponent<WeaponBasic>();
             weapon.weaponName = weaponName;

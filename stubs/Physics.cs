@@ -279,13 +279,16 @@ namespace UnityEngine
             return t;
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = -1)
+        // Unity's default mask: every layer but "Ignore Raycast" (2); of the masks only that one is modelled
+        internal const int DefaultRaycastLayers = ~(1 << 2);
+
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
         {
             hitInfo = new RaycastHit();
             direction = direction.normalized;
             float best = maxDistance;
             bool found = false;
-            foreach (Collider c in Colliders())
+            foreach (Collider c in Colliders().Where(x => layerMask != DefaultRaycastLayers || x.gameObject.layer != 2))
             {
                 float t = Intersect(c, origin, direction, 0, out Vector3 normal);
                 if (t >= 0 && t <= best)
