@@ -44,6 +44,7 @@ namespace Host
                 w.tracking = true;
                 w.trackingRange = 100;
                 w.trackingRotateSpeed = 90;
+                w.accelerates = 4;
             });
             Make("Weapons", "Steerer [3-2-2]", "Steerer", "Follows the aim and speeds up.", 45, 10, 4, 40, 250, 0, w =>
             {
