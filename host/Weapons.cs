@@ -57,6 +57,8 @@ namespace Host
                 w.onHitStick = true;
                 w.startLifeTimeOnStick = true;
                 w.lifeTime = 2;
+                w.onHitBounce = true;
+                w.bounceNumber = 1;
             });
             Make("Weapons", "Timer [4-2-2]", "Timer", "Goes off near a target or after three seconds.", 70, 10, 7, 60, 300, 10, w =>
             {
