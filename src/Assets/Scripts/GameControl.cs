@@ -278,7 +278,18 @@ public class GameControl : MonoBehaviour
             damageTakenTotal = Mathf.RoundToInt(damageDealt);
         }
         propTank.healthCurrent -= damageTakenTotal;
-        propTank.GetComponent<Deaths>().DeathCheck(damageTakenTotal, dealtByTank);
+        if (targetGameObject.name == "Tonk")
+        {
+            propTank.GetComponent<Deaths>().DeathCheck(damageTakenTotal, dealtByTank);
+        }
+        else if (targetGameObject.name == "Target")
+        {
+            propTank.GetComponent<RangeTarget>().CheckDeath();
+        }
+        else if (targetGameObject.name == "Tower")
+        {
+            propTank.GetComponent<Deaths>().TowerDeathCheck(damageTakenTotal);
+        }
     }
 
     public static void ApplyControls()
