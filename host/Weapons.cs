@@ -1,4 +1,4 @@
-// The weapons: Resources "Weapons" (two per tree for trees 1 to 6, "NAME [T-K-2]", and the Custom Weapon) and
+// The weapons: Resources "Weapons" (three per tree for trees 1 to 6, "NAME [T-K-2]", and the Custom Weapon) and
 // "AIWeapons" (the tower shell), projectile prefabs whose settings between them use each of WeaponBasic's behaviours.
 using System;
 using System.Collections.Generic;
