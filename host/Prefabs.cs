@@ -323,7 +323,6 @@ namespace Host
         {
             GameObject panel = Child(parent, "Weapon Info", typeof(WeaponInfo));
             WeaponInfo info = panel.GetComponent<WeaponInfo>();
-            info.weapon = -1; // no weapon shown yet, so that the first one asked for, weapon 0 too, fills the texts
             Fill(panel.transform, info, "weaponName weaponStats weaponDescription xpCost", typeof(TextMeshProUGUI));
             Fill(panel.transform, info, "weaponImage", typeof(Image));
             panel.SetActive(false);

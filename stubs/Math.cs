@@ -284,6 +284,12 @@ namespace UnityEngine
         {
             return Clamp(t - (float)Math.Floor(t / length) * length, 0, length);
         }
+
+        // The shortest signed turn from current to target, in -180..180
+        public static float DeltaAngle(float current, float target)
+        {
+            return Repeat(target - current + 180, 360) - 180;
+        }
     }
 
     public static class Random

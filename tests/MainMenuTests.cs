@@ -72,6 +72,10 @@ public class MainMenuTests : GameTest
         Assert.Equal(3, Save.medals);
         Assert.Equal(1100, Save.totalXP);
         Assert.DoesNotContain("Exception", Log);
+
+        File.WriteAllText(ProfilePath, "{\"version\":"); // a profile that can't be read is kept, not replaced
+        Run("scene \"Main Menu\"");
+        Assert.Equal("{\"version\":", File.ReadAllText(ProfilePath));
     }
 
     [Fact]
@@ -81,7 +85,7 @@ public class MainMenuTests : GameTest
             "set \"Game Control\" SaveInfo.totalXP 700", "set \"Game Control\" SaveInfo.towerOfTurretsHighscore 4",
             "set \"Game Control\" SaveInfo.towerOfTurretsFloorsCleared 9", "frames 1");
         Assert.Equal("17§", Text("Canvas/Sines"));
-        Assert.Equal("Level 1 (700)\nXP: 195 / 1020\nAscension: 0\n\nWeapons: 6 / 19\nTOT Highest: 4\nTOT Cleared: 9\n\ncoolness factor: 0",
+        Assert.Equal("Level 1 (700)\nXP: 195 / 515\nAscension: 0\n\nWeapons: 6 / 19\nTOT Highest: 4\nTOT Cleared: 9\n\ncoolness factor: 0",
             Text("Canvas/Stats"));
         Assert.DoesNotContain("Exception", Log);
     }
@@ -268,7 +272,9 @@ public class MainMenuTests : GameTest
     [Fact]
     public void M9RightClickShowsWeaponInfoInTheTreeAndTheInventory()
     {
-        Run("scene \"Main Menu\"", "click \"[#-1-2]/Button:1\" right");
+        Run("scene \"Main Menu\"", "click \"[#-1-2]/Button:5\" right");
+        Assert.Equal("Acid", Text("Weapon Info/weaponName")); // weapon 0, the first asked for
+        Run("click \"[#-1-2]/Button:1\" right");
         Assert.True(Find("Research/Weapon Info").activeSelf);
         Assert.Equal("Bouncer", Text("Weapon Info/weaponName"));
         Assert.Equal("Bounces twice before it bursts, harder each time.", Text("Weapon Info/weaponDescription"));

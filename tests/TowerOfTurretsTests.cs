@@ -241,6 +241,12 @@ public class TowerOfTurretsTests : GameTest
         Place(GameControl.tankList[2], at + new Vector3(-3, 0.5f, 0));
         Run("frames 2");
         Assert.Same(GameControl.tankList[2].gameObject, ai.targetTank);
+
+        // Back on the enemy side, the player in range stays its target with enemy tanks after it in the list
+        tower.GetComponent<Initialization>().isFriendly = false;
+        Place(Tank, at + new Vector3(0, 0.5f, 10));
+        Run("frames 2");
+        Assert.Same(Tank.gameObject, ai.targetTank);
         Assert.DoesNotContain("Exception", Log);
     }
 

@@ -23,10 +23,12 @@ public class ElevatorDoor : MonoBehaviour
 
         if (distanceTraveled > travelDistance)
         {
+            transform.position -= (distanceTraveled - travelDistance) * moveAxis;
             distanceTraveled = travelDistance;
         }
         if (distanceTraveled < 0)
         {
+            transform.position -= distanceTraveled * moveAxis;
             distanceTraveled = 0;
         }
     }

@@ -27,7 +27,7 @@ public class TowerOfTurretsControl : MonoBehaviour
 
     void Update()
     {
-        if (!isFighting)
+        if (!isFighting && !inElevator)
         {
             exitDoorL.open = true;
             exitDoorR.open = true;
@@ -138,7 +138,7 @@ public class TowerOfTurretsControl : MonoBehaviour
         float zCoord = Random.Range(-80, 80);
 
         RaycastHit hitData; //Data of where the ray hit
-        if (Physics.Raycast(new Vector3(xCoord, 100, zCoord), Vector3.down, out hitData, 1000, LayerMask.NameToLayer("Terrain"))) //If the ray hits the ground...
+        if (Physics.Raycast(new Vector3(xCoord, 100, zCoord), Vector3.down, out hitData, 1000, 1 << LayerMask.NameToLayer("Terrain"))) //If the ray hits the ground...
         {
             GameObject newTower = Instantiate(GameControl.Tower, new Vector3(xCoord, hitData.point.y + 1.0f, zCoord), Quaternion.Euler(hitData.normal.x, Random.Range(-180, 180), hitData.normal.z)); //Spawn a tower on the ground
 

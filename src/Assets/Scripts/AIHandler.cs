@@ -124,6 +124,8 @@ public class AIHandler : MonoBehaviour
 
             //Targeting
             //Try to find closest tank
+            targetTank = null;
+            currentState = AIState.Idle;
             foreach(Initialization t in GameControl.tankList)
             {
                 if (t.isDead == false)
@@ -160,12 +162,6 @@ public class AIHandler : MonoBehaviour
 
                         currentState = AIState.Attacking;
                     }
-                    else
-                    {
-                        targetTank = null;
-
-                        currentState = AIState.Idle;
-                    }
                 }
             }
 
@@ -176,7 +172,7 @@ public class AIHandler : MonoBehaviour
 
                 tank.barrelObject.transform.rotation = Quaternion.RotateTowards(tank.barrelObject.transform.rotation, Quaternion.Euler(targetRotation.transform.eulerAngles.x, targetRotation.transform.eulerAngles.y, 0), (barrelRotation * Time.deltaTime));
 
-                if (canShoot == true && Mathf.Abs(tank.barrelObject.transform.eulerAngles.y - targetRotation.transform.eulerAngles.y) <= 1)
+                if (canShoot == true && Mathf.Abs(Mathf.DeltaAngle(tank.barrelObject.transform.eulerAngles.y, targetRotation.transform.eulerAngles.y)) <= 1)
                 {
                     GetComponent<Shooting>().fireNow = true;
                     canShoot = false;

@@ -259,7 +259,9 @@ public class CustomWeaponCreation : MonoBehaviour
                     if (variable == "True" || variable == "False")
                         boolVar = bool.Parse(variable);
 
-                    if (variableNumber == 12)
+                    if (variable != "True" && variable != "False")
+                        Debug.LogError("Unable to apply variable " + variableNumber + " to a non integer value (" + variable + ")");
+                    else if (variableNumber == 12)
                         onHitInstantiateInput.GetComponent<Toggle>().isOn = boolVar;
                     else if (variableNumber == 13)
                         onExplodeInstantiateInput.GetComponent<Toggle>().isOn = boolVar;

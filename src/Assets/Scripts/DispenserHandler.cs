@@ -141,7 +141,7 @@ public class DispenserHandler : MonoBehaviour
             healthLiquid.transform.localPosition = new Vector3(0, -0.852f + 0.875f * (healthPool / maxHealthPool), 0);
 
             #region Dispensing
-            if (targetTank != null && Vector3.Distance(targetTank.transform.position, transform.position) <= rangeLimit && Mathf.Abs(targetRotatation.transform.eulerAngles.y - transform.eulerAngles.y) <= 5)
+            if (targetTank != null && Vector3.Distance(targetTank.transform.position, transform.position) <= rangeLimit && Mathf.Abs(Mathf.DeltaAngle(targetRotatation.transform.eulerAngles.y, transform.eulerAngles.y)) <= 5)
             {
                 if (targetTank.GetComponent<Initialization>().healthCurrent < targetTank.GetComponent<Initialization>().healthMax && healthPool >= 1)
                 {
@@ -151,6 +151,10 @@ public class DispenserHandler : MonoBehaviour
                 {
                     dispensing = false;
                 }
+            }
+            else
+            {
+                dispensing = false;
             }
             
             if (dispensing && targetTank != null)
@@ -191,7 +195,7 @@ public class DispenserHandler : MonoBehaviour
             liquidDisplayBar.transform.localPosition = new Vector3((5) - Mathf.Clamp(5 * ((float)healthPool / maxHealthPool), 0, 5), 0, 0);
             #endregion
         }
-        else
+        else if (!isDead)
         {
             isDead = true;
             SetColorDead();

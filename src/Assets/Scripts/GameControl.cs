@@ -85,7 +85,7 @@ public class GameControl : MonoBehaviour
         RaycastHit hit;
         float x = Random.Range(-240, -10);
         float z = Random.Range(10, 240);
-        if (Physics.Raycast(new Vector3(x, 100, z), Vector3.down, out hit, 1000, LayerMask.NameToLayer("Terrain")))
+        if (Physics.Raycast(new Vector3(x, 100, z), Vector3.down, out hit, 1000, 1 << LayerMask.NameToLayer("Terrain")))
         {
             Initialization i = Instantiate(Tonk, new Vector3(x,hit.point.y + 1, z), Quaternion.Euler(hit.normal.x, Random.Range(-180, 180), hit.normal.z)).GetComponent<Initialization>();
             i.isPlayer = false;
@@ -177,7 +177,7 @@ public class GameControl : MonoBehaviour
         RaycastHit hit;
         float x = Random.Range(-240, -10);
         float z = Random.Range(10, 240);
-        if (Physics.Raycast(new Vector3(x, 100, z), Vector3.down, out hit, 1000, LayerMask.NameToLayer("Terrain")))
+        if (Physics.Raycast(new Vector3(x, 100, z), Vector3.down, out hit, 1000, 1 << LayerMask.NameToLayer("Terrain")))
         {
             Initialization i = Instantiate(Tower, new Vector3(x,hit.point.y + 1, z), Quaternion.Euler(hit.normal.x, Random.Range(-180, 180), hit.normal.z)).GetComponent<Initialization>();
             i.isPlayer = false;

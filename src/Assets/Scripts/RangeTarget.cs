@@ -46,28 +46,28 @@ public class RangeTarget : MonoBehaviour
         {
             if (moveStagger)
             {
-                if (transform.localPosition.x <= startingPosition.x - horizontalDistance && transform.localPosition.y <= startingPosition.y - verticalDistance)
+                if (transform.position.x <= startingPosition.x - horizontalDistance && transform.position.y <= startingPosition.y - verticalDistance)
                 {
                     moveStagger = false;
                 }
                 else
                 {
-                    transform.localPosition = new Vector3(Mathf.Clamp(transform.localPosition.x - (horizontalDistance * Time.deltaTime) * movementSpeed, startingPosition.x - horizontalDistance, startingPosition.x + horizontalDistance),
-                                                          Mathf.Clamp(transform.localPosition.y - (verticalDistance * Time.deltaTime) * movementSpeed, startingPosition.y - verticalDistance, startingPosition.y + verticalDistance),
-                                                          transform.localPosition.z);                                       
+                    transform.position = new Vector3(Mathf.Clamp(transform.position.x - (horizontalDistance * Time.deltaTime) * movementSpeed, startingPosition.x - horizontalDistance, startingPosition.x + horizontalDistance),
+                                                          Mathf.Clamp(transform.position.y - (verticalDistance * Time.deltaTime) * movementSpeed, startingPosition.y - verticalDistance, startingPosition.y + verticalDistance),
+                                                          transform.position.z);                                       
                 }
             }
             else
             {
-                if (transform.localPosition.x >= startingPosition.x + horizontalDistance && transform.localPosition.y >= startingPosition.y + verticalDistance)
+                if (transform.position.x >= startingPosition.x + horizontalDistance && transform.position.y >= startingPosition.y + verticalDistance)
                 {
                     moveStagger = true;
                 }
                 else
                 {
-                    transform.localPosition = new Vector3(Mathf.Clamp(transform.localPosition.x + (horizontalDistance * Time.deltaTime) * movementSpeed, startingPosition.x - horizontalDistance, startingPosition.x + horizontalDistance),
-                                                          Mathf.Clamp(transform.localPosition.y + (verticalDistance * Time.deltaTime) * movementSpeed, startingPosition.y - verticalDistance, startingPosition.y + verticalDistance),
-                                                          transform.localPosition.z);
+                    transform.position = new Vector3(Mathf.Clamp(transform.position.x + (horizontalDistance * Time.deltaTime) * movementSpeed, startingPosition.x - horizontalDistance, startingPosition.x + horizontalDistance),
+                                                          Mathf.Clamp(transform.position.y + (verticalDistance * Time.deltaTime) * movementSpeed, startingPosition.y - verticalDistance, startingPosition.y + verticalDistance),
+                                                          transform.position.z);
                 }
             }
             target.healthDisplayText.GetComponent<TextMeshPro>().text = target.healthCurrent + "/" + target.healthMax;

@@ -213,11 +213,11 @@ public class Shooting : MonoBehaviour
                     projectilePhysical.GetComponent<WeaponBasic>().speed *= power;
                 }
             }
-            if (g < volleyCount && GameControl.WeaponList[volleyWeapon].name == "Custom Weapon")
+            if (g < volleyCount - 1 && GameControl.WeaponList[volleyWeapon].name == "Custom Weapon")
             {
                 yield return new WaitForSeconds(GetComponent<CustomWeaponCreation>().volleyDelay);
             }
-            else if(g < volleyCount)
+            else if(g < volleyCount - 1)
             {
                 yield return new WaitForSeconds(projectilePhysical.GetComponent<WeaponBasic>().volleyDelay);
 

@@ -137,7 +137,7 @@ public class WeaponBasic : MonoBehaviour
     /// </summary>
     void Explode()
     {
-        if (onHitBounce && bounceNumber > 0)
+        if (onHitBounce && bounceNumber > 0 && !explodeOnBounce)
         {
             bounceNumber -= 1;
 
@@ -206,7 +206,7 @@ public class WeaponBasic : MonoBehaviour
                             if (_hit.transform.root.name == "Tonk" && nearbyLimit != 0)
                             {
                                 Initialization init = _hit.transform.root.GetComponent<Initialization>();
-                                if (init.isFriendly == false || init.gameObject == parentTank)
+                                if ((init.isFriendly == false && parentInit.isFriendly == true) || init.gameObject == parentTank)
                                 {
                                     ExplosionDamage(_hit, true);
                                 }
@@ -332,8 +332,8 @@ public class WeaponBasic : MonoBehaviour
 
             RB.transform.GetComponent<Rigidbody>().velocity = new Vector3(0f, 0f, 0f);
             RB.transform.GetComponent<Rigidbody>().AddForce(RB.transform.forward * speed, ForceMode.Impulse);
-            waitSplit = false;
         }
+        waitSplit = false;
     }
 
     private void FixedUpdate()
@@ -377,6 +377,8 @@ public class WeaponBasic : MonoBehaviour
 
             if (tracking)
             {
+                trackingMinDistance = 999999f;
+                trackingTarget = null;
                 foreach (Initialization init in GameControl.tankList)
                 {
                     if (init != null)
@@ -462,8 +464,8 @@ public class WeaponBasic : MonoBehaviour
 
         if (hitWithoutYAxis && canHitWithoutY)
         {
-            if (Physics.Raycast(transform.position, new Vector3(0f, -1), out hitWithoutYHit, Mathf.Infinity, ~LayerMask.NameToLayer("Tonk"))
-           || Physics.Raycast(transform.position, new Vector3(0f, 1), out hitWithoutYHit, Mathf.Infinity, ~LayerMask.NameToLayer("Tonk")))
+            if (Physics.Raycast(transform.position, new Vector3(0f, -1), out hitWithoutYHit, Mathf.Infinity, ~(1 << LayerMask.NameToLayer("Tonk")))
+           || Physics.Raycast(transform.position, new Vector3(0f, 1), out hitWithoutYHit, Mathf.Infinity, ~(1 << LayerMask.NameToLayer("Tonk"))))
             {
                 if (hitWithoutYHit.transform.root.name == "Tonk" || hitWithoutYHit.transform.root.name == "Target" || hitWithoutYHit.transform.root.name == "Tower" || hitWithoutYHit.transform.root.name == "Health Dispenser")
                 {
@@ -564,6 +566,7 @@ public class WeaponBasic : MonoBehaviour
         if (onExplodeInstantiate)
         {
             GameObject go = Instantiate(instantiateObject, transform);
+            go.transform.parent = null;
         }
         if (onExplodeSplit)
         {
@@ -711,7 +714,7 @@ public class WeaponBasic : MonoBehaviour
         finalScale = transform.localScale;
         transform.localScale *= .1f;
 
-        if (onExplodeSplit || onHitSplit)
+        if (onExplodeSplit)
         {
             waitSplit = true;
         }

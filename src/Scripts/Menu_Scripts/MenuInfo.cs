@@ -29,7 +29,7 @@ public class MenuInfo : MonoBehaviour
             tmpro.text = (
                 "Level " + saveInfo.level + " (" + saveInfo.totalXP + ")" +
                 "\nXP: " + (saveInfo.totalXP - saveInfo.FindXPAtLevel(saveInfo.level)) + 
-                " / " + saveInfo.FindXPAtLevel(saveInfo.level + 1) +
+                " / " + (saveInfo.FindXPAtLevel(saveInfo.level + 1) - saveInfo.FindXPAtLevel(saveInfo.level)) +
                 "\nAscension: " + saveInfo.ascension + "" +
                 "\n" +
                 "\nWeapons: " + total + " / " + saveInfo.weaponResearch.ToArray().Length +

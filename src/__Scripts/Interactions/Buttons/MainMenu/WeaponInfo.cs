@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 public class WeaponInfo : MonoBehaviour
 {
-    public int weapon = 0;
+    public int weapon = -1;
 
     [Header("Objects")]
     public Image weaponImage;

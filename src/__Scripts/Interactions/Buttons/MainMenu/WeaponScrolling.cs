@@ -14,7 +14,6 @@ public class WeaponScrolling : MonoBehaviour
 
     void Start()
     {
-        scrollAmount = (GameControl.gc.GetComponent<SaveInfo>().treeXP.ToArray().Length * 36 * Time.deltaTime);
         scrollLimit = (GameControl.gc.GetComponent<SaveInfo>().treeXP.ToArray().Length * 80);
     }
 
@@ -36,6 +35,7 @@ public class WeaponScrolling : MonoBehaviour
 
     void Update()
     {
+        scrollAmount = (GameControl.gc.GetComponent<SaveInfo>().treeXP.ToArray().Length * 36 * Time.deltaTime);
         if (scrollingLeft)
         {
             treeParent.transform.position = new Vector3(treeParent.transform.position.x + scrollAmount, treeParent.transform.position.y, 0);

@@ -62,7 +62,7 @@ public class SaveInfo : MonoBehaviour
         {
             LoadStats();
         }
-        catch
+        catch (FileNotFoundException)
         {
             Debug.LogWarning("Could not load stats! Creating a new profile instead.");
             ResetProfile();
