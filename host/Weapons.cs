@@ -48,7 +48,7 @@ namespace Host
             });
             Make("Weapons", "Steerer [3-2-2]", "Steerer", "Follows the aim and speeds up.", 45, 10, 4, 40, 250, 0, w =>
             {
-                w.Guided = true;
+                w.guided = true;
                 w.guidedRotateSpeed = 90;
                 w.accelerates = 0.5f;
             });

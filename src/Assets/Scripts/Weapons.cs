@@ -71,9 +71,6 @@ public class WeaponBasic : MonoBehaviour
     [Space(5), Tooltip("Whether the shot follows the camera")]
     public bool guided;
     public float guidedRotateSpeed;
-    public bool Guided { get { return Guided2; } set { Guided2 = value; } }
-    public bool Guided1 { get { return Guided2; } set { Guided2 = value; } }
-    public bool Guided2 { get { return guided; } set { guided = value; } }
     [Space(5)]
     public bool tracking;
     public float trackingRange;
@@ -367,7 +364,7 @@ public class WeaponBasic : MonoBehaviour
                 transform.rotation = Quaternion.LookRotation(GetComponent<Rigidbody>().velocity);
             }
 
-            if (Guided)
+            if (guided)
             {
                 if (Physics.Raycast(parentTank.GetComponent<Initialization>().cameraAim.GetComponent<Camera>().ScreenPointToRay(Input.mousePosition), out RaycastHit hit))
                 {
@@ -650,7 +647,7 @@ public class WeaponBasic : MonoBehaviour
             apexExplode = cwc.onApexExplode;
             apexShoot = cwc.onApexShoot;
             apexSplit = cwc.onApexSplit;
-            Guided = cwc.guided;
+            guided = cwc.guided;
             tracking = cwc.tracking;
             trackingRange = cwc.trackingRange;
             gravityModifier = cwc.gravityMod;
