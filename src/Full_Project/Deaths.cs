@@ -139,11 +139,11 @@ public class Deaths : MonoBehaviour
 
             if (Mathf.RoundToInt(damageDealt) >= 0)
             {
-                dmgNum.GetComponent<DamageNumber>().damage = Mathf.RoundToInt(Mathf.RoundToInt(damageDealt));
+                dmgNum.GetComponent<DamageNumber>().damage = Mathf.RoundToInt(damageDealt);
             }
             else
             {
-                dmgNum.GetComponent<DamageNumber>().damage = -Mathf.RoundToInt(Mathf.RoundToInt(damageDealt));
+                dmgNum.GetComponent<DamageNumber>().damage = -Mathf.RoundToInt(damageDealt);
                 dmgNum.GetComponent<TextMeshPro>().color = Color.green;
             }
 

@@ -190,9 +190,9 @@ public class DispenserHandler : MonoBehaviour
             displayParent.transform.rotation = Quaternion.Euler(0, 0, 0);
             displayParent.transform.LookAt(Camera.main.transform);
             healthDisplayText.GetComponent<TextMeshPro>().text = healthCurrent + "/" + healthMax;
-            healthDisplayBar.transform.localPosition = new Vector3((5) - Mathf.Clamp(5 * ((float)healthCurrent / healthMax), 0, 5), 0, 0);
+            healthDisplayBar.transform.localPosition = new Vector3((5) - Mathf.Clamp(5 * (healthCurrent / healthMax), 0, 5), 0, 0);
             liquidDisplayText.GetComponent<TextMeshPro>().text = (int)(healthPool) + "/" + maxHealthPool;
-            liquidDisplayBar.transform.localPosition = new Vector3((5) - Mathf.Clamp(5 * ((float)healthPool / maxHealthPool), 0, 5), 0, 0);
+            liquidDisplayBar.transform.localPosition = new Vector3((5) - Mathf.Clamp(5 * (healthPool / maxHealthPool), 0, 5), 0, 0);
             #endregion
         }
         else if (!isDead)

@@ -34,7 +34,7 @@ public class Shooting : MonoBehaviour
             if (breaking)
             {
                 //we can select random from here
-                int rangeStart = UnityEngine.Random.Range(0,applicableWeapons.ToArray().Length);
+                int rangeStart = UnityEngine.Random.Range(0,applicableWeapons.Count);
                 weapon = applicableWeapons[rangeStart];
                 breaking = false;
             }

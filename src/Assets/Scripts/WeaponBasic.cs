@@ -611,7 +611,7 @@ public class WeaponBasic : MonoBehaviour
 
     private void Start()
     {
-        for (int i = 0; i < GameControl.gc.GetComponent<SaveInfo>().treeXP.ToArray().Length; i++)
+        for (int i = 0; i < GameControl.gc.GetComponent<SaveInfo>().treeXP.Count; i++)
         {
             if (this.name.Contains("[" + (i + 1)))
             {

@@ -296,7 +296,7 @@ public class LoadoutHandler : MonoBehaviour
 	{
         if (save.sines >= currentPrice)
         {
-            for (int i = 0; i < loadout.ToArray().Length; i++)
+            for (int i = 0; i < loadout.Count; i++)
             {
                 if (loadout[i] && !save.loadoutsUnlocked[i])
                 {

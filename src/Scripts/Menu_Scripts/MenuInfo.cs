@@ -32,7 +32,7 @@ public class MenuInfo : MonoBehaviour
                 " / " + (saveInfo.FindXPAtLevel(saveInfo.level + 1) - saveInfo.FindXPAtLevel(saveInfo.level)) +
                 "\nAscension: " + saveInfo.ascension + "" +
                 "\n" +
-                "\nWeapons: " + total + " / " + saveInfo.weaponResearch.ToArray().Length +
+                "\nWeapons: " + total + " / " + saveInfo.weaponResearch.Count +
                 "\nTOT Highest: " + saveInfo.towerOfTurretsHighscore +
                 "\nTOT Cleared: " + saveInfo.towerOfTurretsFloorsCleared + 
                 "\n" +

@@ -66,7 +66,7 @@ public class UIControl : MonoBehaviour
             sensitivityScopedNumber.transform.parent.GetComponent<Slider>().value = PlayerPrefs.GetFloat("sensitivityScoped");
             sensitivityNumber.transform.parent.GetComponent<Slider>().value = PlayerPrefs.GetFloat("sensitivity");
 
-            for(int i = 1; i <= GameControl.gc.GetComponent<SaveInfo>().treeXP.ToArray().Length; i++)
+            for(int i = 1; i <= GameControl.gc.GetComponent<SaveInfo>().treeXP.Count; i++)
             {
                 GameObject obj = Instantiate(weaponTree, treeParent.transform);
                 obj.transform.localPosition = new Vector3(-110 + (145 * (i - 1)), 37, 0);

@@ -14,7 +14,7 @@ public class WeaponScrolling : MonoBehaviour
 
     void Start()
     {
-        scrollLimit = (GameControl.gc.GetComponent<SaveInfo>().treeXP.ToArray().Length * 80);
+        scrollLimit = (GameControl.gc.GetComponent<SaveInfo>().treeXP.Count * 80);
     }
 
     public void ScrollLeft()
@@ -35,7 +35,7 @@ public class WeaponScrolling : MonoBehaviour
 
     void Update()
     {
-        scrollAmount = (GameControl.gc.GetComponent<SaveInfo>().treeXP.ToArray().Length * 36 * Time.deltaTime);
+        scrollAmount = (GameControl.gc.GetComponent<SaveInfo>().treeXP.Count * 36 * Time.deltaTime);
         if (scrollingLeft)
         {
             treeParent.transform.position = new Vector3(treeParent.transform.position.x + scrollAmount, treeParent.transform.position.y, 0);

@@ -34,7 +34,7 @@ public class WeaponTree : MonoBehaviour
     {
         treeXP.text = GameControl.gc.GetComponent<SaveInfo>().treeXP[tree - 1] + " xp";
 
-        for (int i = 0; i < weapons.ToArray().Length; i++)
+        for (int i = 0; i < weapons.Count; i++)
         {
             wep = weapons[i].GetComponent<WeaponBasic>();
             if (GameControl.gc.GetComponent<SaveInfo>().weaponResearch[GameControl.FindWeaponNumber(wep.transform.name)] && wep.xpRequired > 0)
