@@ -176,7 +176,7 @@ public class Deaths : MonoBehaviour
             tank.GetComponent<Rigidbody>().mass = 750;
             tank.isDead = true;
 
-            tank.GetComponent<Movement>().DestoryWheels();
+            tank.GetComponent<Movement>().DestroyWheels();
 
             transform.GetComponent<Movement>().enabled = false;
             transform.GetComponent<Shooting>().enabled = false;
@@ -279,8 +279,8 @@ public class Deaths : MonoBehaviour
                 return;
             }
 
-            GameObject tempTST = Instantiate(tank.smokeTrail, tank.turretObject.transform);
-            tempTST.gameObject.GetComponent<ParticleSystem>().Play();
+            GameObject turretSmokeTrail = Instantiate(tank.smokeTrail, tank.turretObject.transform);
+            turretSmokeTrail.gameObject.GetComponent<ParticleSystem>().Play();
             tank.turretObject.AddComponent<Rigidbody>();
             tank.turretObject.transform.localEulerAngles = new Vector3(Random.Range(-5, 5), Random.Range(-5, 5), Random.Range(-5, 5));
             tank.turretObject.GetComponent<Rigidbody>().AddRelativeForce(tank.turretObject.transform.up * Random.Range(10, 20), ForceMode.Impulse);

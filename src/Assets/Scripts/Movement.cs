@@ -304,7 +304,7 @@ public class Movement : MonoBehaviour
         }
         canCollide = true;
     }
-    public void DestoryWheels()
+    public void DestroyWheels()
     {
         if (tank.tracks != Initialization.TrackParts.wheels)
         {

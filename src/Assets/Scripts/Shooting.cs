@@ -34,8 +34,8 @@ public class Shooting : MonoBehaviour
             if (breaking)
             {
                 //we can select random from here
-                int rangeStart = UnityEngine.Random.Range(0,applicableWeapons.Count);
-                weapon = applicableWeapons[rangeStart];
+                int randomIndex = UnityEngine.Random.Range(0,applicableWeapons.Count);
+                weapon = applicableWeapons[randomIndex];
                 breaking = false;
             }
         }

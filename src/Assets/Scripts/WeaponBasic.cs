@@ -164,16 +164,16 @@ public class WeaponBasic : MonoBehaviour
                 parentTank.transform.position = transform.position;
             }
 
-            GameObject cm3 = GameObject.CreatePrimitive(PrimitiveType.Sphere);
-            cm3.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
-            cm3.AddComponent<Explosion>();
-            cm3.GetComponent<Explosion>().size = explosionSize + randomExplosionSize;
-            Destroy(cm3.GetComponent<SphereCollider>());
-            cm3.transform.parent = null;
-            cm3.transform.localScale = new Vector3(.01f, .01f, .01f);
-            cm3.transform.rotation = Quaternion.Euler(0f, 0f, 0f);
-            cm3.transform.position = transform.position;
-            cm3.GetComponent<Renderer>().material = explosionColor;
+            GameObject explosion = GameObject.CreatePrimitive(PrimitiveType.Sphere);
+            explosion.GetComponent<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+            explosion.AddComponent<Explosion>();
+            explosion.GetComponent<Explosion>().size = explosionSize + randomExplosionSize;
+            Destroy(explosion.GetComponent<SphereCollider>());
+            explosion.transform.parent = null;
+            explosion.transform.localScale = new Vector3(.01f, .01f, .01f);
+            explosion.transform.rotation = Quaternion.Euler(0f, 0f, 0f);
+            explosion.transform.position = transform.position;
+            explosion.GetComponent<Renderer>().material = explosionColor;
 
             foreach (Collider hit in (Physics.OverlapSphere(transform.position, explosionSize + randomExplosionSize).OrderBy(hit => Vector3.Distance(transform.position, hit.transform.position))).ToArray())
             {
@@ -320,15 +320,15 @@ public class WeaponBasic : MonoBehaviour
     {
         for (int i = 0; i < numberOfProjectiles; i++)
         {
-            GameObject RB = Instantiate(gameObjects[UnityEngine.Random.Range(0, gameObjects.Count)], transform);
-            RB.GetComponent<WeaponBasic>().parentTank = parentTank;
-            RB.GetComponent<WeaponBasic>().parentInit = parentInit;
-            RB.GetComponent<WeaponBasic>().damage = Mathf.RoundToInt(RB.GetComponent<WeaponBasic>().damage * parentTank.GetComponent<Initialization>().damageMod);
-            RB.transform.localRotation = Quaternion.Euler(UnityEngine.Random.Range(-RB.GetComponent<WeaponBasic>().spread, RB.GetComponent<WeaponBasic>().spread), UnityEngine.Random.Range(-RB.GetComponent<WeaponBasic>().spread, RB.GetComponent<WeaponBasic>().spread), UnityEngine.Random.Range(-RB.GetComponent<WeaponBasic>().spread, RB.GetComponent<WeaponBasic>().spread));
-            RB.transform.SetParent(null);
+            GameObject splitProjectile = Instantiate(gameObjects[UnityEngine.Random.Range(0, gameObjects.Count)], transform);
+            splitProjectile.GetComponent<WeaponBasic>().parentTank = parentTank;
+            splitProjectile.GetComponent<WeaponBasic>().parentInit = parentInit;
+            splitProjectile.GetComponent<WeaponBasic>().damage = Mathf.RoundToInt(splitProjectile.GetComponent<WeaponBasic>().damage * parentTank.GetComponent<Initialization>().damageMod);
+            splitProjectile.transform.localRotation = Quaternion.Euler(UnityEngine.Random.Range(-splitProjectile.GetComponent<WeaponBasic>().spread, splitProjectile.GetComponent<WeaponBasic>().spread), UnityEngine.Random.Range(-splitProjectile.GetComponent<WeaponBasic>().spread, splitProjectile.GetComponent<WeaponBasic>().spread), UnityEngine.Random.Range(-splitProjectile.GetComponent<WeaponBasic>().spread, splitProjectile.GetComponent<WeaponBasic>().spread));
+            splitProjectile.transform.SetParent(null);
 
-            RB.transform.GetComponent<Rigidbody>().velocity = new Vector3(0f, 0f, 0f);
-            RB.transform.GetComponent<Rigidbody>().AddForce(RB.transform.forward * speed, ForceMode.Impulse);
+            splitProjectile.transform.GetComponent<Rigidbody>().velocity = new Vector3(0f, 0f, 0f);
+            splitProjectile.transform.GetComponent<Rigidbody>().AddForce(splitProjectile.transform.forward * speed, ForceMode.Impulse);
         }
         waitSplit = false;
     }

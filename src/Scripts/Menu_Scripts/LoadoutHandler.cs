@@ -241,29 +241,29 @@ public class LoadoutHandler : MonoBehaviour
         float reloadInc = Mathf.RoundToInt((t.reloadSpeed - defaultTank.reloadSpeed)*10)/10f;
 
         #region Signs
-        string hi;
-        if (healthInc > 0) { hi = "+" + healthInc; }
-        else { hi = healthInc.ToString(); }
-        string ai;
-        if (accInc > 0) { ai = "+" + accInc; }
-        else { ai = accInc.ToString(); }
-        string bi;
-        if (armorInc > 0) { bi = "+" + armorInc; }
-        else { bi = armorInc.ToString(); }
-        string ci;
-        if (dmgInc > 0) { ci = "+" + dmgInc; }
-        else { ci = dmgInc.ToString(); }
-        string di;
-        if (speedInc > 0) { di = "+" + speedInc; }
-        else { di = speedInc.ToString(); }
-        string ei;
-        if (reloadInc > 0) { ei = "+" + reloadInc; }
-        else { ei = reloadInc.ToString(); }
+        string healthIncText;
+        if (healthInc > 0) { healthIncText = "+" + healthInc; }
+        else { healthIncText = healthInc.ToString(); }
+        string accIncText;
+        if (accInc > 0) { accIncText = "+" + accInc; }
+        else { accIncText = accInc.ToString(); }
+        string armorIncText;
+        if (armorInc > 0) { armorIncText = "+" + armorInc; }
+        else { armorIncText = armorInc.ToString(); }
+        string dmgIncText;
+        if (dmgInc > 0) { dmgIncText = "+" + dmgInc; }
+        else { dmgIncText = dmgInc.ToString(); }
+        string speedIncText;
+        if (speedInc > 0) { speedIncText = "+" + speedInc; }
+        else { speedIncText = speedInc.ToString(); }
+        string reloadIncText;
+        if (reloadInc > 0) { reloadIncText = "+" + reloadInc; }
+        else { reloadIncText = reloadInc.ToString(); }
         #endregion
 
-        leftText.text = "Health: " + hi + "%" + "\nAccuracy: " + ai + "°";
-        centerText.text = "ArmorB: " + bi + "%" + "\nDmg: " + ci + "%";
-        rightText.text = "Speed: " + di + "\nReload: " + ei;
+        leftText.text = "Health: " + healthIncText + "%" + "\nAccuracy: " + accIncText + "°";
+        centerText.text = "ArmorB: " + armorIncText + "%" + "\nDmg: " + dmgIncText + "%";
+        rightText.text = "Speed: " + speedIncText + "\nReload: " + reloadIncText;
 
         if (currentPrice > 0)
         {

@@ -197,79 +197,79 @@ public class Initialization : MonoBehaviour
             if (isPlayer) {
                 // load the saved loadout
                 Cursor.lockState = CursorLockMode.Locked;
-                SaveInfo temp = GameControl.gc.GetComponent<SaveInfo>();
+                SaveInfo save = GameControl.gc.GetComponent<SaveInfo>();
 
-                if (temp.loadout[0])
+                if (save.loadout[0])
                 {
                     turret = TurretParts.closed;
                 }
 
-                else if (temp.loadout[1]) {
+                else if (save.loadout[1]) {
                 turret = TurretParts.open;
                 }
 
-                else if (temp.loadout[2]) {
+                else if (save.loadout[2]) {
                     turret = TurretParts.none;
                 }
 
-                if (temp.loadout[3])
+                if (save.loadout[3])
 
                {
                     barrel = BarrelParts.rifled;
                 }
 
-                else if (temp.loadout[4]) {
+                else if (save.loadout[4]) {
                 barrel = BarrelParts.smooth;
                 }
 
-                else if (temp.loadout[5]) {
+                else if (save.loadout[5]) {
                 barrel = BarrelParts.suppressed;
                 }
 
-                if (temp.loadout[6])
+                if (save.loadout[6])
 
                 {
                 armorLevel = ArmorParts.medium;
                 }
 
-                else if (temp.loadout[7]) {
+                else if (save.loadout[7]) {
                     armorLevel = ArmorParts.light;
                 }
 
-                else if (temp.loadout[8]) {
+                else if (save.loadout[8]) {
                     armorLevel = ArmorParts.heavy;
                 }
 
-                if (temp.loadout[9])
+                if (save.loadout[9])
 
                 {
                     tracks = TrackParts.rubber;
                 }
 
-                else if (temp.loadout[10])
+                else if (save.loadout[10])
 
                 {
                     tracks = TrackParts.metal;
                 }
 
-                else if (temp.loadout[11])
+                else if (save.loadout[11])
 
                 {
                     tracks = TrackParts.wheels;
                 }
 
-                if (temp.loadout[12])
+                if (save.loadout[12])
                 {
                     girders = GirderParts.girder;
                 }
 
-                else if (temp.loadout[13])
+                else if (save.loadout[13])
 
                 {
                     girders = GirderParts.sideSkirts;
                 }
 
-                else if (temp.loadout[14])
+                else if (save.loadout[14])
 
                 {
                     girders = GirderParts.none;

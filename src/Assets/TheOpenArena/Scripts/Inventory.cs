@@ -80,7 +80,7 @@ public class Inventory : MonoBehaviour
         }
     }
 
-    public void ResupplyWeapons(int amuontResupplied, int specificResupply = -1) 
+    public void ResupplyWeapons(int amountResupplied, int specificResupply = -1) 
     {
         if (gameObject.GetComponent<AIHandler>() != null && gameObject.GetComponent<AIHandler>().isAI)
         {
@@ -100,13 +100,13 @@ public class Inventory : MonoBehaviour
         } else if (GameControl.gameMode == GameControl.GameModes.TowerOfTurrets)
         {
             tank.shotsUntilResupply = GameControl.shotsPerResupply;
-            while (amuontResupplied > 0)
+            while (amountResupplied > 0)
             {
                 int weaponChoice = Random.Range(0, WeaponCount.GetLength(0));
                 if (GameControl.gc.GetComponent<SaveInfo>().weaponResearch[weaponChoice])
                 {
                     WeaponCount[weaponChoice]++;
-                    amuontResupplied--;
+                    amountResupplied--;
                 }
             }
         }
