@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The Main Menu jobs M1 to M10, each driven through the host's "Main Menu" scene as a player would
+// The Main Menu's jobs, each driven through the host's "Main Menu" scene as a player would
 public class MainMenuTests : GameTest
 {
     static SaveInfo Save { get { return Get<SaveInfo>("Game Control"); } }
@@ -17,7 +17,7 @@ public class MainMenuTests : GameTest
     static SaveFile Profile() { return JsonUtility.FromJson<SaveFile>(File.ReadAllText(ProfilePath)); }
 
     [Fact]
-    public void M1FirstLaunchResetsPrefsAndReloadsTheMenuLaterLaunchesKeepThem()
+    public void FirstLaunchResetsPrefsAndReloadsTheMenuLaterLaunchesKeepThem()
     {
         int builds = Host.Scenes.Builds;
         Run("scene \"Main Menu\"");
@@ -41,7 +41,7 @@ public class MainMenuTests : GameTest
     }
 
     [Fact]
-    public void M2ProfileIsCreatedResetOnAnotherVersionAndLevelsUp()
+    public void ProfileIsCreatedResetOnAnotherVersionAndLevelsUp()
     {
         Run("scene \"Main Menu\"");
         Assert.StartsWith(System.Environment.GetEnvironmentVariable("XDG_CONFIG_HOME"), ProfilePath);
@@ -79,7 +79,7 @@ public class MainMenuTests : GameTest
     }
 
     [Fact]
-    public void M3MenuShowsSinesAndStats()
+    public void MenuShowsSinesAndStats()
     {
         Run("scene \"Main Menu\"", "set \"Game Control\" SaveInfo.sines 17", "set \"Game Control\" SaveInfo.level 1",
             "set \"Game Control\" SaveInfo.totalXP 700", "set \"Game Control\" SaveInfo.towerOfTurretsHighscore 4",
@@ -91,7 +91,7 @@ public class MainMenuTests : GameTest
     }
 
     [Fact]
-    public void M4SettingsAreAppliedStoredAndLoadedBack()
+    public void SettingsAreAppliedStoredAndLoadedBack()
     {
         Run("scene \"Main Menu\"");
         TMP_Dropdown resolution = Get<TMP_Dropdown>("Canvas/Settings/resolutionDropdown");
@@ -127,7 +127,7 @@ public class MainMenuTests : GameTest
     }
 
     [Fact]
-    public void M5PreferenceTogglesSwitchPrefsAndTexts()
+    public void PreferenceTogglesSwitchPrefsAndTexts()
     {
         Run("scene \"Main Menu\"");
         Assert.Equal("Press and Click", Text("InventoryPreferenceButtons/Text"));
@@ -149,7 +149,7 @@ public class MainMenuTests : GameTest
     }
 
     [Fact]
-    public void M6KeyBindingsRebindRefuseABoundKeyCancelAndLoadBack()
+    public void KeyBindingsRebindRefuseABoundKeyCancelAndLoadBack()
     {
         Run("scene \"Main Menu\"", "call Controls UserControls.ToggleButtons @Controls/Forward");
         Assert.False(Get<Button>("Controls/Left").interactable);
@@ -179,7 +179,7 @@ public class MainMenuTests : GameTest
     }
 
     [Fact]
-    public void M7LoadoutShowsPricesAndStatsPurchasesAndSaves()
+    public void LoadoutShowsPricesAndStatsPurchasesAndSaves()
     {
         Run("scene \"Main Menu\"");
         Assert.Equal("Open (50§)", Get<TMP_Dropdown>("turretDD").options[1].text);
@@ -223,7 +223,7 @@ public class MainMenuTests : GameTest
     }
 
     [Fact]
-    public void M8HoldingAWeaponResearchesItWhenXPAndSinesSufficeAndTheTreesScroll()
+    public void HoldingAWeaponResearchesItWhenXPAndSinesSufficeAndTheTreesScroll()
     {
         Run("scene \"Main Menu\"", "set \"Game Control\" SaveInfo.treeXP 200,250,0,100,0,0", "set \"Game Control\" SaveInfo.sines 12",
             "click \"[#-2-2]/Button:1\" left", "mouse 0 70", "click \"[#-2-2]/Button:2\" left", "mouse 0 70");
@@ -270,7 +270,7 @@ public class MainMenuTests : GameTest
     }
 
     [Fact]
-    public void M9RightClickShowsWeaponInfoInTheTreeAndTheInventory()
+    public void RightClickShowsWeaponInfoInTheTreeAndTheInventory()
     {
         Run("scene \"Main Menu\"", "click \"[#-1-2]/Button:5\" right");
         Assert.Equal("Acid", Text("Weapon Info/weaponName")); // weapon 0, the first asked for
@@ -295,7 +295,7 @@ public class MainMenuTests : GameTest
     }
 
     [Fact]
-    public void M10ModesLoadTheirScenesAndTheMenuBanksWhatWasEarned()
+    public void ModesLoadTheirScenesAndTheMenuBanksWhatWasEarned()
     {
         Run("scene \"Main Menu\"", "call \"Game Control\" UIControl.FiringRange", "frames 2");
         Assert.Equal("Firing Range", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
